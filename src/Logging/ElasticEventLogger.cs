@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using TELTATRO.ServiceInfrastructure.Elasticsearch.Configuration;
-using TELTATRO.ServiceInfrastructure.ErrorHandling.Exceptions;
 using TELTATRO.ServiceInfrastructure.Logging;
 using TELTATRO.ServiceInfrastructure.Logging.LogEntryTypes;
 using Elasticsearch.Net;

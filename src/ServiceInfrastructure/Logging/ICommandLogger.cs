@@ -1,0 +1,9 @@
+using System.Threading.Tasks;
+
+namespace TELTATRO.ServiceInfrastructure.Logging
+{
+    public interface ICommandLogger
+    {
+        Task LogCommand<TCommand>(TCommand commandObject, bool throwExceptionOnFailure = false) where TCommand : class;
+    }
+}
