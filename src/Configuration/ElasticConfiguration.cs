@@ -27,7 +27,7 @@ namespace TELTATRO.ServiceInfrastructure.Elasticsearch.Configuration
 
             if (!string.IsNullOrEmpty(ElasticSearchUsername))
             {
-                connectionString = ElasticSearchUsername + ":" + ElasticSearchPassword + "@" + connectionString;
+                connectionString = Uri.EscapeDataString(ElasticSearchUsername) + ":" + Uri.EscapeDataString(ElasticSearchPassword ?? "") + "@" + connectionString;
             }
 
             connectionString = elasticUri.Scheme + "://" + connectionString;

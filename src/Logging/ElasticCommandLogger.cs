@@ -57,7 +57,8 @@ namespace TELTATRO.ServiceInfrastructure.Elasticsearch.Logging
                     await client.Indices.CreateAsync(indexName, index => index
                         .Index(indexName)
                         .Aliases(a => a.Alias(_groupNameAlias))
-                        .Map<TCommand>(m => m.AutoMap()));
+                        .Map<TCommand>(m => m.AutoMap())
+                        .RequestConfiguration(r => r.ThrowExceptions(throwExceptionOnFailure)));
                 }
 
                 //Check if alias exists
@@ -75,7 +76,8 @@ namespace TELTATRO.ServiceInfrastructure.Elasticsearch.Logging
                 // earlier one.
                 await client.IndexAsync(commandObject,
                     idx => idx.Index(indexName)
-                        .Id(new Id(Guid.NewGuid().ToString())));
+                        .Id(new Id(Guid.NewGuid().ToString()))
+                        .RequestConfiguration(r => r.ThrowExceptions(throwExceptionOnFailure)));
             }
             catch (Exception)
             {

@@ -9,6 +9,7 @@ namespace TELTATRO.ServiceInfrastructure.Elasticsearch.Tests
         [Theory]
         [InlineData(null, "https://es.example.com:9243/logs")]
         [InlineData("elastic", "https://elastic:secret@es.example.com:9243/logs")]
+        [InlineData("a@b:c/", "https://a%40b%3Ac%2F:secret@es.example.com:9243/logs")]
         public void GetConnectionUri_KeepsTheAddressAndEmbedsCredentialsOnlyWithAUsername(string? username, string expected)
         {
             var configuration = new ElasticConfiguration

@@ -74,6 +74,8 @@ namespace TELTATRO.ServiceInfrastructure.Elasticsearch.Tests
 
             await logger.LogCommand<ServiceRequestLogEntry>(null!);
             await Assert.ThrowsAsync<NullReferenceException>(() => logger.LogCommand<ServiceRequestLogEntry>(null!, true));
+            _standIn.Dispose();
+            await Assert.ThrowsAnyAsync<Exception>(() => logger.LogCommand(new ServiceRequestLogEntry(), true));
         }
     }
 }
