@@ -33,7 +33,6 @@ namespace TELTATRO.ServiceInfrastructure.Elasticsearch.Logging
                 // The index is named after the runtime type, while the mapping below comes from
                 // TCommand.
                 var cmdType = commandObject.GetType();
-                var typeName = cmdType.FullName;
                 // Humanizer turns a type named CreateOrder into "create_order", then
                 // "create-order", so the index becomes "c_create-order" plus any suffix. The
                 // result is lowercase, as Elasticsearch index names must be.
