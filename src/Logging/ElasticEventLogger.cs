@@ -20,7 +20,7 @@ namespace TELTATRO.ServiceInfrastructure.Elasticsearch.Logging
         /// </summary>
         public ElasticEventLogger(IElasticConfiguration elasticConfiguration)
         {
-            var log = new LoggerConfiguration()
+            _logger = new LoggerConfiguration()
                 .WriteTo.Elasticsearch(
                     new ElasticsearchSinkOptions(elasticConfiguration.GetConnectionUri())
                     {
@@ -31,8 +31,6 @@ namespace TELTATRO.ServiceInfrastructure.Elasticsearch.Logging
                         DeadLetterIndexName = elasticConfiguration.DeadLetterIndexName,
                     })
                 .CreateLogger();
-
-            _logger = log;
         }
 
         public void AddToSystemLog(ObjectEventLog objectEventLog)
